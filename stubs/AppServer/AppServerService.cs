@@ -28,7 +28,7 @@ namespace AppServer
         public static ServiceHost Open(int port)
         {
             var host = new ServiceHost(typeof(AppServerService));
-            host.AddServiceEndpoint(typeof(IAppServerService), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + port + "/KNmNciprWCF");
+            host.AddServiceEndpoint(typeof(IAppServerService), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + port + "/KNmNciprWCF");
             host.Open();
             return host;
         }

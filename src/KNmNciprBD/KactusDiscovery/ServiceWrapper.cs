@@ -9,7 +9,7 @@ namespace KactusDiscovery
         // valueA: host name of the application server; valueB: its port.
         public ServiceWrapper(string valueA, string valueB)
         {
-            var binding = new NetTcpBinding(SecurityMode.None);
+            var binding = new NetTcpBinding(SecurityMode.Transport);
             var address = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/KNmNciprWCF");
             this.Channel = new ChannelFactory<T>(binding, address).CreateChannel();
         }
