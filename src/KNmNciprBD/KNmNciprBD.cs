@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using Microsoft.Win32;
 using KactusDiscovery;
 using System.ServiceModel;
 using KNmNciprBD.ServiceReference;
@@ -50,20 +49,20 @@ namespace KNmNciprBD
 
             try
             {
-                returnValue = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                returnValue = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (returnValue == null) { return DBNull.Value; } else return returnValue;
             }
             catch (FaultException ex) { throw new COMException(ex.Message); }
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                returnValue = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                returnValue = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (returnValue == null) return DBNull.Value; else return returnValue;
             }
             catch (TimeoutException)
             {
                 this.InicializaServer();
-                returnValue = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                returnValue = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (returnValue == null) { return DBNull.Value; } else return returnValue;
             }
             catch (Exception ex) { throw new COMException(ex.GetType().FullName + ex.Message); }
@@ -86,7 +85,7 @@ namespace KNmNciprBD
             object returnValue;
             try
             {
-                returnValue = (object)com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref tmpParams, ref OwnerData);
+                returnValue = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref tmpParams, ref OwnerData);
                 Params = "";
                 return returnValue;
             }
@@ -94,14 +93,14 @@ namespace KNmNciprBD
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                returnValue = (object)com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref tmpParams, ref OwnerData);
+                returnValue = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref tmpParams, ref OwnerData);
                 Params = "";
                 return returnValue;
             }
             catch (TimeoutException)
             {
                 this.InicializaServer();
-                returnValue = (object)com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref tmpParams, ref OwnerData);
+                returnValue = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref tmpParams, ref OwnerData);
                 Params = "";
                 return returnValue;
             }
@@ -119,12 +118,12 @@ namespace KNmNciprBD
                 tmpData[0] = "";
             }
 
-            try { return (object)com.AS_DataRequest(ProviderName, tmpData); }
+            try { return com.AS_DataRequest(ProviderName, tmpData); }
             catch (FaultException ex) { throw new COMException(ex.Message); }
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                return (object)com.AS_DataRequest(ProviderName, tmpData);
+                return com.AS_DataRequest(ProviderName, tmpData);
             }
             catch (TimeoutException ex) { throw new COMException(ex.GetType().FullName + this.Message); }
             catch (Exception ex) { throw new COMException(ex.GetType().FullName + ex.Message); }
@@ -132,12 +131,12 @@ namespace KNmNciprBD
 
         public object AS_GetProviderNames()
         {
-            try { return (object)com.AS_GetProviderNames(); }
+            try { return com.AS_GetProviderNames(); }
             catch (FaultException ex) { throw new COMException(ex.Message); }
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                return (object)com.AS_GetProviderNames();
+                return com.AS_GetProviderNames();
             }
             catch (TimeoutException ex) { throw new COMException(ex.GetType().FullName + this.Message); }
             catch (Exception ex) { throw new COMException(ex.GetType().FullName + ex.Message); }
@@ -145,12 +144,12 @@ namespace KNmNciprBD
 
         public object AS_GetParams(string ProviderName, ref object OwnerData)
         {
-            try { return (object)com.AS_GetParams(ProviderName, ref OwnerData); }
+            try { return com.AS_GetParams(ProviderName, ref OwnerData); }
             catch (FaultException ex) { throw new COMException(ex.Message); }
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                return (object)com.AS_GetParams(ProviderName, ref OwnerData);
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException ex) { throw new COMException(ex.GetType().FullName + this.Message); }
             catch (Exception ex) { throw new COMException(ex.GetType().FullName + ex.Message); }
@@ -158,12 +157,12 @@ namespace KNmNciprBD
 
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
         {
-            try { return (object)com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData); }
+            try { return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData); }
             catch (FaultException ex) { throw new COMException(ex.Message); }
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                return (object)com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException ex) { throw new COMException(ex.GetType().FullName + this.Message); }
             catch (Exception ex) { throw new COMException(ex.GetType().FullName + ex.Message); }
@@ -274,7 +273,7 @@ namespace KNmNciprBD
             {
                 object[] _pArrPrograma = (object[])pArrPrograma;
                 this.com.BuscarPathProgramaArreglo(_pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out object[] _pDataOUT);
-                pDataOUT = (Object)_pDataOUT;
+                pDataOUT = _pDataOUT;
             }
             catch (FaultException ex) { throw new COMException(ex.Message); }
             catch (CommunicationException ex)
@@ -297,8 +296,7 @@ namespace KNmNciprBD
             try
             {
                 object[] _pDataIN = (object[])pDataIN;
-                int rValue = this.com.GenerarRMT(_pDataIN);
-                return rValue;
+                return this.com.GenerarRMT(_pDataIN);
             }
             catch (FaultException ex) { throw new COMException(ex.Message); }
             catch (CommunicationException ex)
