@@ -17,8 +17,8 @@ namespace KNmNciprBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         public KNmNcipr()
         {
@@ -27,18 +27,18 @@ namespace KNmNciprBD
         private void InicializaServer()
         {
 
-            this.Set_Appserver(g_valueA, g_valueB);
+            this.Set_Appserver(g_host, g_port);
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            this.com = new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
+            g_host = host;
+            g_port = port;
+            this.com = new ServiceWrapper<IAppServerService>(host, port).Channel;
         }
 
         #region Interface

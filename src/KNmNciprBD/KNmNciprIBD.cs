@@ -7,7 +7,7 @@ namespace KNmNciprBD
     [Guid("900F6B9F-5A49-4DA8-ADC3-B7AED4B4444A")]
     public interface IKNmNcipr
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         int ProgramLogin(object p_data_in,
                          out object p_data_out,

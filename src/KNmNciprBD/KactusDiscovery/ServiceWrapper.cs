@@ -6,11 +6,10 @@ namespace KactusDiscovery
     {
         public T Channel { get; private set; }
 
-        // valueA: host name of the application server; valueB: its port.
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             var binding = new NetTcpBinding(SecurityMode.Transport);
-            var address = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/KNmNciprWCF");
+            var address = new EndpointAddress("net.tcp://" + host + ":" + port + "/KNmNciprWCF");
             this.Channel = new ChannelFactory<T>(binding, address).CreateChannel();
         }
     }
