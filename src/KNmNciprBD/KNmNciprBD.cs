@@ -12,7 +12,7 @@ namespace KNmNciprBD
     [ProgId("KNmNciprBD.KNmNcipr")]
     public class KNmNcipr : IKNmNcipr, Midas.IAppServer, IDisposable
     {
-        private IAppServerService com;
+        private IAppServerService channel;
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         private object g_data_in;
         private object g_data_out;
@@ -38,7 +38,7 @@ namespace KNmNciprBD
         {
             g_host = host;
             g_port = port;
-            this.com = new ServiceWrapper<IAppServerService>(host, port).Channel;
+            this.channel = new ServiceWrapper<IAppServerService>(host, port).Channel;
         }
 
         #region Interface
@@ -49,20 +49,20 @@ namespace KNmNciprBD
 
             try
             {
-                returnValue = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                returnValue = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (returnValue == null) { return DBNull.Value; } else return returnValue;
             }
             catch (FaultException ex) { throw new COMException(ex.Message); }
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                returnValue = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                returnValue = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (returnValue == null) return DBNull.Value; else return returnValue;
             }
             catch (TimeoutException)
             {
                 this.InicializaServer();
-                returnValue = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                returnValue = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (returnValue == null) { return DBNull.Value; } else return returnValue;
             }
             catch (Exception ex) { throw new COMException(ex.GetType().FullName + ex.Message); }
@@ -85,7 +85,7 @@ namespace KNmNciprBD
             object returnValue;
             try
             {
-                returnValue = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref tmpParams, ref OwnerData);
+                returnValue = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref tmpParams, ref OwnerData);
                 Params = "";
                 return returnValue;
             }
@@ -93,14 +93,14 @@ namespace KNmNciprBD
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                returnValue = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref tmpParams, ref OwnerData);
+                returnValue = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref tmpParams, ref OwnerData);
                 Params = "";
                 return returnValue;
             }
             catch (TimeoutException)
             {
                 this.InicializaServer();
-                returnValue = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref tmpParams, ref OwnerData);
+                returnValue = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref tmpParams, ref OwnerData);
                 Params = "";
                 return returnValue;
             }
@@ -118,12 +118,12 @@ namespace KNmNciprBD
                 tmpData[0] = "";
             }
 
-            try { return com.AS_DataRequest(ProviderName, tmpData); }
+            try { return channel.AS_DataRequest(ProviderName, tmpData); }
             catch (FaultException ex) { throw new COMException(ex.Message); }
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                return com.AS_DataRequest(ProviderName, tmpData);
+                return channel.AS_DataRequest(ProviderName, tmpData);
             }
             catch (TimeoutException ex) { throw new COMException(ex.GetType().FullName + this.Message); }
             catch (Exception ex) { throw new COMException(ex.GetType().FullName + ex.Message); }
@@ -131,12 +131,12 @@ namespace KNmNciprBD
 
         public object AS_GetProviderNames()
         {
-            try { return com.AS_GetProviderNames(); }
+            try { return channel.AS_GetProviderNames(); }
             catch (FaultException ex) { throw new COMException(ex.Message); }
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                return com.AS_GetProviderNames();
+                return channel.AS_GetProviderNames();
             }
             catch (TimeoutException ex) { throw new COMException(ex.GetType().FullName + this.Message); }
             catch (Exception ex) { throw new COMException(ex.GetType().FullName + ex.Message); }
@@ -144,12 +144,12 @@ namespace KNmNciprBD
 
         public object AS_GetParams(string ProviderName, ref object OwnerData)
         {
-            try { return com.AS_GetParams(ProviderName, ref OwnerData); }
+            try { return channel.AS_GetParams(ProviderName, ref OwnerData); }
             catch (FaultException ex) { throw new COMException(ex.Message); }
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return channel.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException ex) { throw new COMException(ex.GetType().FullName + this.Message); }
             catch (Exception ex) { throw new COMException(ex.GetType().FullName + ex.Message); }
@@ -157,12 +157,12 @@ namespace KNmNciprBD
 
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
         {
-            try { return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData); }
+            try { return channel.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData); }
             catch (FaultException ex) { throw new COMException(ex.Message); }
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return channel.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException ex) { throw new COMException(ex.GetType().FullName + this.Message); }
             catch (Exception ex) { throw new COMException(ex.GetType().FullName + ex.Message); }
@@ -170,7 +170,7 @@ namespace KNmNciprBD
 
         public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
         {
-            try { com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData); }
+            try { channel.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData); }
             catch (FaultException ex) { throw new COMException(ex.Message); }
             catch (CommunicationException ex) { throw new COMException(ex.Message); }
             catch (TimeoutException ex) { throw new COMException(ex.GetType().FullName + this.Message); }
@@ -187,7 +187,7 @@ namespace KNmNciprBD
                 g_data_in = p_data_in;
 
                 var _p_data_in = (object[])p_data_in;
-                var rValue = com.ProgramLogin(_p_data_in,
+                var rValue = channel.ProgramLogin(_p_data_in,
                                             out object[] _p_data_out,
                                             out p_txtError);
                 p_data_out = _p_data_out;
@@ -216,7 +216,7 @@ namespace KNmNciprBD
 
             try
             {
-                int rValue = this.com.Generic(_pDataIN, out object[] _pDataOUT);
+                int rValue = this.channel.Generic(_pDataIN, out object[] _pDataOUT);
                 pDataOUT = _pDataOUT;
                 return rValue;
             }
@@ -230,7 +230,7 @@ namespace KNmNciprBD
         {
             try
             {
-                return this.com.BuscarFechaServidor();
+                return this.channel.BuscarFechaServidor();
             }
             catch (FaultException ex) { throw new COMException(ex.Message); }
             catch (CommunicationException ex)
@@ -249,7 +249,7 @@ namespace KNmNciprBD
 
             try
             {
-                this.com.ActualizarSalidas(pStCodProg);
+                this.channel.ActualizarSalidas(pStCodProg);
             }
             catch (FaultException ex) { throw new COMException(ex.Message); }
             catch (CommunicationException ex)
@@ -272,7 +272,7 @@ namespace KNmNciprBD
             try
             {
                 object[] _pArrPrograma = (object[])pArrPrograma;
-                this.com.BuscarPathProgramaArreglo(_pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out object[] _pDataOUT);
+                this.channel.BuscarPathProgramaArreglo(_pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out object[] _pDataOUT);
                 pDataOUT = _pDataOUT;
             }
             catch (FaultException ex) { throw new COMException(ex.Message); }
@@ -296,7 +296,7 @@ namespace KNmNciprBD
             try
             {
                 object[] _pDataIN = (object[])pDataIN;
-                return this.com.GenerarRMT(_pDataIN);
+                return this.channel.GenerarRMT(_pDataIN);
             }
             catch (FaultException ex) { throw new COMException(ex.Message); }
             catch (CommunicationException ex)
@@ -318,7 +318,7 @@ namespace KNmNciprBD
             try
             {
                 object[] _pDataIN = (object[])pDataIN;
-                this.com.AsignaEmpresa(_pDataIN);
+                this.channel.AsignaEmpresa(_pDataIN);
             }
             catch (FaultException ex) { throw new COMException(ex.Message); }
             catch (CommunicationException ex)
@@ -342,7 +342,7 @@ namespace KNmNciprBD
             try
             {
                 _pDataIN = (object[])pDataIN;
-                int rValue = this.com.EjecutarSQL(_pDataIN, out object[] _pDataOUT, out pStError);
+                int rValue = this.channel.EjecutarSQL(_pDataIN, out object[] _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
                 return rValue;
             }
@@ -354,7 +354,7 @@ namespace KNmNciprBD
 
                 this.InicializaServer();
                 _pDataIN = (object[])pDataIN;
-                int rValue = this.com.EjecutarSQL(_pDataIN, out object[] _pDataOUT, out pStError);
+                int rValue = this.channel.EjecutarSQL(_pDataIN, out object[] _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
                 return rValue;
             }
@@ -362,7 +362,7 @@ namespace KNmNciprBD
             {
                 this.InicializaServer();
                 _pDataIN = (object[])pDataIN;
-                int rValue = this.com.EjecutarSQL(_pDataIN, out object[] _pDataOUT, out pStError);
+                int rValue = this.channel.EjecutarSQL(_pDataIN, out object[] _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
                 return rValue;
             }
@@ -376,15 +376,15 @@ namespace KNmNciprBD
 
         public void Dispose()
         {
-            if (this.com != null)
+            if (this.channel != null)
             {
-                if (((IClientChannel)this.com).State == CommunicationState.Faulted)
+                if (((IClientChannel)this.channel).State == CommunicationState.Faulted)
                 {
-                    ((IClientChannel)this.com).Abort();
+                    ((IClientChannel)this.channel).Abort();
                     return;
                 }
 
-                ((IClientChannel)this.com).Close();
+                ((IClientChannel)this.channel).Close();
             }
         }
     }
